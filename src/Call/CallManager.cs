@@ -3,6 +3,14 @@ namespace Imps.Client.Mobile.Api.Call
     using System;
     using System.Runtime.InteropServices;
 
+    [StructLayout(LayoutKind.Sequential)]
+    internal struct PhoneMakeCallInfo
+    {
+        public IntPtr cbSize;
+        public IntPtr dwFlags;
+        public IntPtr pszDestAddress;
+    }
+
     internal class CallApi
     {
         [DllImport("phone.dll", EntryPoint="PhoneMakeCall")]

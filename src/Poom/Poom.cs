@@ -73,7 +73,7 @@ namespace Imps.Client.Mobile.Api.Poom
                 // placeholder chosen by UI language is used.
                 string sRet = LastName + FirstName;
                 if (sRet.Length == 0)
-                    sRet = helper.IsCHS() ? "<未命名>" : "<Unnamed>";
+                    sRet = velralix.helper.IsCHS ? "<未命名>" : "<Unnamed>";
                 return sRet;
             }
         }

@@ -378,6 +378,12 @@ namespace Imps.Client.Mobile.Api.Today
 
 		private void menuItem10_Click(object sender, System.EventArgs e)
 		{
+			Com.ComApi.RegisterComDll("\\Windows\\FetionToday.dll");
+		}
+
+		static void Main()
+		{
+			Application.Run(new HortTestForm());
 		}
 	}
 }

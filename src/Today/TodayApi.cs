@@ -50,7 +50,7 @@ namespace Imps.Client.Mobile.Api.Today
 		[DllImport("FetionTool.dll",EntryPoint="apiClearFetionHorT")]
 		public static extern void ClearFetionHorT(IntPtr hWndToday);
 
-		[DllImport("FetionTool.dll",EntryPoint="apiCopyDataToFetionHorT")]
+		[DllImport("FetionTool.dll",EntryPoint="apiCopyDataToFetionHorT",CharSet=CharSet.Unicode)]
 		public static extern bool CopyDataToFetionHorT(IntPtr hWndToday,IntPtr hWndFetion,int token,string str,int strLen);
 
 		[DllImport("FetionTool.dll",EntryPoint="apiEnableToday")]
