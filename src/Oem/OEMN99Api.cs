@@ -71,39 +71,47 @@ namespace Imps.Client.Mobile.Api.Oem
             strError = "选择电话卡失败！";
             if (oem.Open())
             {
-                if (oem.Load())
+                // The session opened here is closed on every path out.
+                try
                 {
-                    if (oem.CanSelect())
+                    if (oem.Load())
                     {
-                        // With only one usable card that is already active, no window is shown and
-                        // the call succeeds.
-                        if (oem.NeedSelect())
+                        if (oem.CanSelect())
                         {
-                            if (N99Api.OEMN99_ShowNetSelectWindow())
-                                return true;
-                            else
+                            // With only one usable card that is already active, no window is shown and
+                            // the call succeeds.
+                            if (oem.NeedSelect())
                             {
-                                strError = "选择SIM卡失败！";
-                                return false;
+                                if (N99Api.OEMN99_ShowNetSelectWindow())
+                                    return true;
+                                else
+                                {
+                                    strError = "选择SIM卡失败！";
+                                    return false;
+                                }
                             }
+                            return true;
                         }
-                        return true;
+                        else
+                        {
+                            // Count is the number of inserted cards. Zero means none is inserted,
+                            // otherwise every inserted card is disabled.
+                            if (oem.Count == 0)
+                                strError = "没有可用的SIM卡，请插入SIM卡！";
+                            else
+                                strError = "SIM卡被禁用，请激活SIM卡！";
+                            return false;
+                        }
                     }
                     else
                     {
-                        // Count is the number of inserted cards. Zero means none is inserted,
-                        // otherwise every inserted card is disabled.
-                        if (oem.Count == 0)
-                            strError = "没有可用的SIM卡，请插入SIM卡！";
-                        else
-                            strError = "SIM卡被禁用，请激活SIM卡！";
+                        strError = "读取SIM卡信息失败！";
                         return false;
                     }
                 }
-                else
+                finally
                 {
-                    strError = "读取SIM卡信息失败！";
-                    return false;
+                    oem.Dispose();
                 }
             }
             else
@@ -158,7 +166,7 @@ namespace Imps.Client.Mobile.Api.Oem
 
 
         /// <summary>
-        /// Dispose is not called from AutoSelect, so the OEM session opened there is never closed.
+        /// Closes the OEM session; AutoSelect calls it once Open has succeeded.
         /// </summary>
         private void Dispose()
         {

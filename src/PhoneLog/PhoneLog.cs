@@ -148,10 +148,8 @@ namespace Imps.Client.Mobile.Api.PhoneLog
         {
             Debug.Assert(IsOpened());
             CallLogEntry obj = new CallLogEntry();
-            // The result of Load is ignored, so a failed read still returns an entry with default
-            // fields. The null check in GetPhoneLogCollection never removes it.
-            obj.Load(m_handle, index);
-            return obj;
+            // A failed read gives null, which GetPhoneLogColl leaves out of its list.
+            return obj.Load(m_handle, index) ? obj : null;
         }
     }
     public class PhoneLogApi
@@ -200,11 +198,13 @@ namespace Imps.Client.Mobile.Api.PhoneLog
 
             if (phoneLog.Open())
             {
-                // An empty log returns null, not an empty list. That path also leaves the log open
-                // until the finalizer runs.
+                // An empty log returns null, not an empty list, and is closed first.
                 int cnt = phoneLog.GetCount();
                 if (cnt == 0)
+                {
+                    phoneLog.Close();
                     return null;
+                }
                 for (int i = 0; i < cnt; i++)
                 {
                     CallLogEntry log = phoneLog.GetLogEntry(i);

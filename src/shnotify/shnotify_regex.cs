@@ -88,9 +88,8 @@ namespace Imps.Client.Mobile.Api.shnotify
 
         public static string ConvertToHtml( string s )
         {
-            // Order matters: encoding before linking keeps the inserted anchor tags from being
-            // escaped.
-            return HtmlWrap(Text2Html(HtmlEncode(s)));
+            // Text2Html encodes the text between the links itself, so nothing is encoded twice.
+            return HtmlWrap(Text2Html(s));
         }
         public static string HtmlWrap( string s )
         {
@@ -111,25 +110,38 @@ namespace Imps.Client.Mobile.Api.shnotify
         public static string Text2Html(string s)
         {
             // Regex matches do not overlap and come in ascending order, so the text between them
-            // can be copied in sequence.
+            // can be encoded and copied in sequence, while the links stay as they are.
             StringBuilder sb = new StringBuilder(s.Length*2+256);
             Regex r = new Regex(RegexString_Email_Http_URL_PhoneNumber, RegexOptions.Multiline|RegexOptions.IgnoreCase);
             MatchCollection mc = r.Matches( s );
             if( mc.Count==0 )
-                sb.Append( s );
+                sb.Append( TextEncode( s ) );
             else
             {
                 int nBeginIndex = 0;
                 foreach( Match m in mc )
                 {
-                    sb.Append( s.Substring( nBeginIndex, m.Index-nBeginIndex));
+                    sb.Append( TextEncode( s.Substring( nBeginIndex, m.Index-nBeginIndex)));
                     sb.Append( "<a href=\"" + m.Value + "\">" + m.Value + "</a>" );
                     nBeginIndex = m.Index+m.Length;
                 }
                 // Copies the tail after the last match; this is empty when the match ends the
                 // string.
-                sb.Append( s.Substring( nBeginIndex, s.Length-nBeginIndex ) );
+                sb.Append( TextEncode( s.Substring( nBeginIndex, s.Length-nBeginIndex ) ) );
             }
+            return sb.ToString();
+        }
+        private static string TextEncode( string s )
+        {
+            // Spaces first, as the replacements bring spaces of their own; the breaks last, so
+            // that their tags are not escaped.
+            StringBuilder sb = new StringBuilder(s, s.Length*8+16);
+            sb.Replace(" ", " &nbsp; ");
+            sb.Replace("<", " &lt; ");
+            sb.Replace(">", " &gt; ");
+            sb.Replace("\r\n", "\n");
+            sb.Replace('\r', '\n');
+            sb.Replace("\n", " <br> ");
             return sb.ToString();
         }
     }

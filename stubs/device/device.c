@@ -518,3 +518,189 @@ API intptr_t LocalReAlloc(intptr_t mem, int bytes, int flags)
 	}
 	return moved;
 }
+
+/* ---- device facts through the system calls ---- */
+
+/* SPI_GETPLATFORMTYPE and SPI_GETOEMINFO: UTF-16 with a NUL, in a buffer of size bytes. */
+API int SystemParametersInfo(int action, int size, uint16_t *buf, int winIni)
+{
+	char text[256];
+	uint16_t wide[256];
+	int n;
+	if ((action != 0x101 || !fact("platform", text, sizeof text)) && (action != 0x102 || !fact("oem", text, sizeof text)))
+		return fail(ERROR_INVALID_PARAMETER);
+	n = utf8_to_16(text, wide, 256) + 1;
+	if (!buf || size < n * 2)
+		return fail(ERROR_INSUFFICIENT_BUFFER);
+	memcpy(buf, wide, n * 2);
+	return TRUE;
+}
+
+API int GetUserDefaultLCID(void)
+{
+	return fact_int("lcid", 1033);
+}
+
+API int GetSystemDefaultLCID(void)
+{
+	return GetUserDefaultLCID();
+}
+
+API int GetUserDefaultUILanguage(void)
+{
+	return GetUserDefaultLCID() & 0xFFFF;
+}
+
+API int GetSystemDefaultUILanguage(void)
+{
+	return GetUserDefaultUILanguage();
+}
+
+/* The screen: 240 by 320 at 96 DPI, scaled by the DPI of the facts. */
+API int GetSystemMetrics(int index)
+{
+	int dx = fact_int("dpix", 96), dy = fact_int("dpiy", 96);
+	switch (index)
+	{
+	case 0: /* SM_CXSCREEN */
+		return 240 * dx / 96;
+	case 1: /* SM_CYSCREEN */
+		return 320 * dy / 96;
+	case 11: /* SM_CXICON */
+		return 32 * dx / 96;
+	case 12: /* SM_CYICON */
+		return 32 * dy / 96;
+	case 49: /* SM_CXSMICON */
+		return 16 * dx / 96;
+	case 50: /* SM_CYSMICON */
+		return 16 * dy / 96;
+	}
+	return 0;
+}
+
+API intptr_t GetDC(intptr_t hwnd)
+{
+	intptr_t dc;
+	if (hwnd && !wnd_valid(hwnd))
+		return fail(ERROR_INVALID_WINDOW_HANDLE);
+	if ((dc = handle_new(H_DC)))
+		handle_get(dc, H_DC)->n = (int)hwnd;
+	return dc;
+}
+
+API int ReleaseDC(intptr_t hwnd, intptr_t dc)
+{
+	handle_t *slot = handle_get(dc, H_DC);
+	if (!slot || slot->n != (int)hwnd)
+		return 0;
+	handle_free(dc);
+	return 1;
+}
+
+API int GetDeviceCaps(intptr_t dc, int index)
+{
+	if (!handle_get(dc, H_DC))
+		return fail(ERROR_INVALID_HANDLE);
+	switch (index)
+	{
+	case 8: /* HORZRES */
+		return GetSystemMetrics(0);
+	case 10: /* VERTRES */
+		return GetSystemMetrics(1);
+	case 88: /* LOGPIXELSX */
+		return fact_int("dpix", 96);
+	case 90: /* LOGPIXELSY */
+		return fact_int("dpiy", 96);
+	}
+	return 0;
+}
+
+/* ---- power, sound and LEDs ---- */
+
+API int SetSystemPowerState(const char *state, int flags, int options)
+{
+	if ((!state || !*state) && !flags)
+		return ERROR_INVALID_PARAMETER;
+	say("power state %s, flags 0x%x", state ? state : "(none)", flags);
+	return 0;
+}
+
+/* Plays only a file that exists and is RIFF/WAVE; no sound stops what plays. */
+API int PlaySound(const char *sound, intptr_t module, unsigned flags)
+{
+	char path[1024], head[12];
+	FILE *f;
+	int wave;
+	if (!sound)
+		return TRUE;
+	if (!(f = fopen(dev_path(sound, path, sizeof path), "rb")))
+		return fail(ERROR_FILE_NOT_FOUND);
+	wave = fread(head, 1, sizeof head, f) == sizeof head && memcmp(head, "RIFF", 4) == 0 && memcmp(head + 8, "WAVE", 4) == 0;
+	fclose(f);
+	if (!wave)
+		return fail(ERROR_INVALID_PARAMETER);
+	say("plays %s", sound);
+	return TRUE;
+}
+
+typedef struct
+{
+	int32_t LedNum, OffOnBlink, TotalCycleTime, OnTime, OffTime, MetaCycleOn, MetaCycleOff;
+} NLED_SETTINGS_INFO;
+
+typedef struct
+{
+	uint32_t LedNum;
+	int32_t lCycleAdjust;
+	int32_t fAdjustTotalCycleTime, fAdjustOnTime, fAdjustOffTime, fMetaCycleOn, fMetaCycleOff;
+} NLED_SUPPORTS_INFO;
+
+#define MAX_LEDS 16
+static NLED_SETTINGS_INFO leds[MAX_LEDS];
+
+static int led_count(void)
+{
+	int n = fact_int("leds", 0);
+	return n < 0 ? 0 : n > MAX_LEDS ? MAX_LEDS : n;
+}
+
+/* NLED_COUNT_INFO_ID, NLED_SUPPORTS_INFO_ID (for the LedNum given) or NLED_SETTINGS_INFO_ID. */
+API int NLedGetDeviceInfo(short id, void *out)
+{
+	NLED_SUPPORTS_INFO *supports = out;
+	NLED_SETTINGS_INFO *settings = out;
+	if (!out)
+		return fail(ERROR_INVALID_PARAMETER);
+	switch (id)
+	{
+	case 0:
+		*(uint32_t *)out = led_count();
+		return TRUE;
+	case 1:
+		if (supports->LedNum >= (uint32_t)led_count())
+			return fail(ERROR_INVALID_PARAMETER);
+		supports->lCycleAdjust = 1000;
+		supports->fAdjustTotalCycleTime = supports->fAdjustOnTime = supports->fAdjustOffTime = TRUE;
+		supports->fMetaCycleOn = supports->fMetaCycleOff = FALSE;
+		return TRUE;
+	case 2:
+		if (settings->LedNum < 0 || settings->LedNum >= led_count())
+			return fail(ERROR_INVALID_PARAMETER);
+		id = (short)settings->LedNum;
+		*settings = leds[id];
+		settings->LedNum = id;
+		return TRUE;
+	}
+	return fail(ERROR_INVALID_PARAMETER);
+}
+
+API int NLedSetDevice(short id, const NLED_SETTINGS_INFO *settings)
+{
+	static const char *state[] = { "off", "on", "blinking" };
+	if (id != 2 || !settings || settings->LedNum < 0 || settings->LedNum >= led_count() ||
+		settings->OffOnBlink < 0 || settings->OffOnBlink > 2)
+		return fail(ERROR_INVALID_PARAMETER);
+	leds[settings->LedNum] = *settings;
+	say("LED %d %s", settings->LedNum, state[settings->OffOnBlink]);
+	return TRUE;
+}
