@@ -77,5 +77,6 @@ intptr_t wnd_create(const char *cls, const char *name, wndproc_t proc);
 int wnd_valid(intptr_t hwnd);
 void wnd_destroy(intptr_t hwnd);
 intptr_t wnd_send(intptr_t hwnd, int msg, intptr_t wParam, intptr_t lParam);
+API intptr_t FindWindow(const char *cls, const char *name);
 
 #endif
