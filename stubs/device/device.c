@@ -198,6 +198,15 @@ handle_t *handle_get(intptr_t h, int type)
 	return type == H_FREE || handles[i].type == type ? &handles[i] : NULL;
 }
 
+intptr_t handle_find(int type, const char *name)
+{
+	int i;
+	for (i = 0; i < MAX_HANDLES; i++)
+		if (handles[i].type == type && strcmp(handles[i].name, name) == 0)
+			return (intptr_t)(i + 1) * 4;
+	return 0;
+}
+
 void handle_free(intptr_t h)
 {
 	handle_t *slot = handle_get(h, H_FREE);

@@ -70,6 +70,8 @@ typedef struct
 } handle_t;
 intptr_t handle_new(int type);
 handle_t *handle_get(intptr_t h, int type);
+/* The handle of the type with that name, or 0. */
+intptr_t handle_find(int type, const char *name);
 void handle_free(intptr_t h);
 
 /* Windows of the device. */

@@ -139,16 +139,11 @@ API int TerminateProcess(intptr_t h, int code)
 
 API intptr_t CreateMutex(intptr_t attributes, int owner, const char *name)
 {
-	intptr_t h;
-	int i;
-	for (i = 1; name && *name && i <= 1024; i++)
+	intptr_t h = name && *name ? handle_find(H_MUTEX, name) : 0;
+	if (h)
 	{
-		handle_t *slot = handle_get(i * 4, H_MUTEX);
-		if (slot && strcmp(slot->name, name) == 0)
-		{
-			fail(ERROR_ALREADY_EXISTS);
-			return i * 4;
-		}
+		fail(ERROR_ALREADY_EXISTS);
+		return h;
 	}
 	if ((h = handle_new(H_MUTEX)))
 	{
