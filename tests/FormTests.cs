@@ -79,6 +79,7 @@ namespace Imps.Client.Mobile.Api.Tests
 			Item(0).PerformClick();
 			Assert.True(m_form.IsDisposed);
 			Assert.Equal(new[] { TodayApi.FWM_HORT_CLEAR, TodayApi.FWM_FETION_END }, Received());
+			Assert.Equal(0, Send(TodayApi.FWM_HORT_IS_FETION_ALIVE, IntPtr.Zero, IntPtr.Zero));
 		}
 
 		[Fact]

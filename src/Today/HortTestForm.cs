@@ -67,6 +67,7 @@ namespace Imps.Client.Mobile.Api.Today
 			if ( m_hWndHorT != IntPtr.Zero )
 				Win32Api.SendMessage(m_hWndHorT,TodayApi.FWM_FETION_END,0,0);
 			m_hWndHorT = IntPtr.Zero;
+			m_MessageWindow.Dispose();
 
 			base.Dispose( disposing );
 		}

@@ -11,7 +11,7 @@ namespace Imps.Client.Mobile.Api.shnotify
     public class shnotify_regex
     {
         public const string RegexString_Email = @"[a-zA-Z0-9][-_\.a-zA-Z0-9]*@[-_a-zA-Z0-9]+(\.[-_a-zA-Z0-9]+)*";
-        public const string RegexString_URL = @"([a-zA-z]+://)[-_\.\\/a-zA-Z0-9]+";
+        public const string RegexString_URL = @"([a-zA-Z]+://)[-_\.\\/a-zA-Z0-9]+";
         public const string RegexString_Http = @"((http://)|(www\.)|(wap\.)|(https://)|(ftp://)|(file://)|(rtsp://))[-_\\/a-zA-Z0-9=#%&\*\+@]+((\.|\?)[-_\\/a-zA-Z0-9=#%&\*\+@]+)*";
         /// <summary>
         /// Any run of 7 or more digits counts as a phone number, so long numeric ids match too.
@@ -21,7 +21,7 @@ namespace Imps.Client.Mobile.Api.shnotify
         /// The alternatives run in order, e-mail first, so at any position an address wins over a
         /// link or a digit run.
         /// </summary>
-        public const string RegexString_Email_Http_URL_PhoneNumber = @"([a-zA-Z0-9][-_\.a-zA-Z0-9]*@[-_a-zA-Z0-9]+(\.[-_a-zA-Z0-9]+)*)|(((http://)|(www\.)|(wap\.)|(https://)|(ftp://)|(file://)|(rtsp://))[-_\\/a-zA-Z0-9=#%&\*\+@]+((\.|\?)[-_\\/a-zA-Z0-9=#%&\*\+@]+)*)|(([a-zA-z]+://)[-_\.\\/a-zA-Z0-9]+)|(\d{7,})";
+        public const string RegexString_Email_Http_URL_PhoneNumber = @"([a-zA-Z0-9][-_\.a-zA-Z0-9]*@[-_a-zA-Z0-9]+(\.[-_a-zA-Z0-9]+)*)|(((http://)|(www\.)|(wap\.)|(https://)|(ftp://)|(file://)|(rtsp://))[-_\\/a-zA-Z0-9=#%&\*\+@]+((\.|\?)[-_\\/a-zA-Z0-9=#%&\*\+@]+)*)|(([a-zA-Z]+://)[-_\.\\/a-zA-Z0-9]+)|(\d{7,})";
 
         /// <summary>
         /// True when the text already looks like HTML or WML markup, or contains an anchor with an
@@ -102,8 +102,9 @@ namespace Imps.Client.Mobile.Api.shnotify
             sb.Replace('\t', ' ');
             sb.Replace( "<", "&lt;");
             sb.Replace( ">", "&gt;");
-            // CRLF becomes LF first so that each line break turns into exactly one br.
+            // CRLF and a lone CR become LF first so that each line break turns into exactly one br.
             sb.Replace("\r\n", "\n");
+            sb.Replace('\r', '\n');
             sb.Replace("\n", "<br>");
             return sb.ToString();
         }

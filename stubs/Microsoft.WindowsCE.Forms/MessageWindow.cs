@@ -17,7 +17,7 @@ namespace Microsoft.WindowsCE.Forms
 		public IntPtr Result;
 	}
 
-	public class MessageWindow
+	public class MessageWindow : IDisposable
 	{
 		delegate IntPtr WndProcCallback(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
 
@@ -43,9 +43,12 @@ namespace Microsoft.WindowsCE.Forms
 		static extern IntPtr CreateWindowExW(int dwExStyle, string lpClassName, string lpWindowName, int dwStyle,
 			int x, int y, int nWidth, int nHeight, IntPtr hWndParent, IntPtr hMenu, IntPtr hInstance, IntPtr lpParam);
 
+		[DllImport("coredll.dll")]
+		static extern int DestroyWindow(IntPtr hWnd);
+
 		const string ClassName = "MessageWindow";
 		// One window procedure for the class; the table keeps each window, and so its form, alive
-		// as long as the device can send to it.
+		// until it is disposed.
 		static readonly WndProcCallback s_wndProc = Dispatch;
 		static readonly Dictionary<IntPtr, MessageWindow> s_windows = new Dictionary<IntPtr, MessageWindow>();
 		readonly IntPtr m_hwnd;
@@ -67,6 +70,12 @@ namespace Microsoft.WindowsCE.Forms
 		public IntPtr Hwnd
 		{
 			get { return m_hwnd; }
+		}
+
+		public void Dispose()
+		{
+			s_windows.Remove(m_hwnd);
+			DestroyWindow(m_hwnd);
 		}
 
 		protected virtual void WndProc(ref Message m)

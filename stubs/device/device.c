@@ -331,6 +331,14 @@ API intptr_t CreateWindowExW(int exStyle, const char *cls, const char *name, int
 	return fail(1407); /* ERROR_CANNOT_FIND_WND_CLASS */
 }
 
+API int DestroyWindow(intptr_t hwnd)
+{
+	if (!wnd_valid(hwnd))
+		return fail(ERROR_INVALID_WINDOW_HANDLE);
+	wnd_destroy(hwnd);
+	return TRUE;
+}
+
 API intptr_t SendMessage(intptr_t hwnd, int msg, int wParam, int lParam)
 {
 	return wnd_send(hwnd, msg, wParam, lParam);
