@@ -54,7 +54,7 @@ namespace Imps.Client.Mobile.Api.PhoneLog
             // The buffer sizes are passed as capacities, so longer native strings come back cut to
             // fit.
             StringBuilder szNumber = new StringBuilder(128);
-            StringBuilder strClsTemp = new StringBuilder(128);
+            StringBuilder szName = new StringBuilder(128);
             StringBuilder szNameType = new StringBuilder(64);
             StringBuilder szNote = new StringBuilder(512);
 
@@ -62,7 +62,7 @@ namespace Imps.Client.Mobile.Api.PhoneLog
                 out ID, out ftStartTime, out ftEndTime, out nIOM, out fOutgoing, out fConnected,
                 out fEnded, out fRoam, out cidt,
                 szNumber, szNumber.Capacity,
-                strClsTemp, strClsTemp.Capacity,
+                szName, szName.Capacity,
                 szNameType, szNameType.Capacity,
                 szNote, szNote.Capacity))
             {
@@ -77,7 +77,7 @@ namespace Imps.Client.Mobile.Api.PhoneLog
                 Roam = fRoam;
                 this.cidt = (enumCallerIdType)cidt;
                 Number = szNumber.ToString();
-                Name = strClsTemp.ToString();
+                Name = szName.ToString();
                 NameType = szNameType.ToString();
                 Note = szNote.ToString();
                 return true;
