@@ -47,8 +47,8 @@ namespace Imps.Client.Mobile.Api.Poom
         [StructLayout(LayoutKind.Sequential)]
         public struct SIMPHONEBOOKENTRY
         {
-            public uint dbSize;
-            public uint dvParams;
+            public uint cbSize;
+            public uint dwParams;
             /// <summary>
             /// Raw char pointers need unsafe code, and the memory they point to is not owned by
             /// this struct.
@@ -64,7 +64,7 @@ namespace Imps.Client.Mobile.Api.Poom
         /// pass that handle to SimDeinitialize when done.
         /// </summary>
         [DllImport("cellcore", EntryPoint = "SimInitialize")]
-        public static extern IntPtr SimInitialize(int dvFlags, int lpfnCallBack, int dvParam, ref IntPtr hSim);
+        public static extern IntPtr SimInitialize(int dwFlags, int lpfnCallBack, int dwParam, ref IntPtr hSim);
 
         [DllImport("cellcore", EntryPoint = "SimDeinitialize")]
         public static extern IntPtr SimDeinitialize(IntPtr hSim);
@@ -119,23 +119,23 @@ namespace Imps.Client.Mobile.Api.Poom
         };
 
         /// <summary>
-        /// dvCapsType takes a SIM_CAPSTYPE_* value, and SIM_CAPSTYPE_ALL (0x3F) is the OR of all
+        /// dwCapsType takes a SIM_CAPSTYPE_* value, and SIM_CAPSTYPE_ALL (0x3F) is the OR of all
         /// six flags.
         /// </summary>
         [DllImport("cellcore", EntryPoint = "SimGetDevCaps")]
-        public static extern IntPtr SimGetDevCaps(IntPtr hSim, int dvCapsType, ref SimCaps lpSimCaps );
+        public static extern IntPtr SimGetDevCaps(IntPtr hSim, int dwCapsType, ref SimCaps lpSimCaps );
 
         [DllImport("FetionTool.dll", EntryPoint = "apiSimWritePhonebookEntry")]
-        public static extern IntPtr SimWritePhonebookEntry(IntPtr hSim, int dvLocation, int dvIndex, int dwParams, string lpszAddress, int dwAddressType, int dwNumPlan, string lpszText);
+        public static extern IntPtr SimWritePhonebookEntry(IntPtr hSim, int dwLocation, int dwIndex, int dwParams, string lpszAddress, int dwAddressType, int dwNumPlan, string lpszText);
 
         /// <summary>
         /// Each StringBuilder needs a capacity of at least the length passed after it.
         /// </summary>
         [DllImport("FetionTool.dll", EntryPoint = "apiSimReadPhonebookEntry")]
-        public static extern IntPtr SimReadPhonebookEntry(IntPtr hSim, uint dvLocation, uint dvIndex, ref int dwParams, StringBuilder lpszAddress, int addressBufLen, ref int dwAddressType, ref int dwNumPlan, StringBuilder lpszText, int textBufLen);
+        public static extern IntPtr SimReadPhonebookEntry(IntPtr hSim, uint dwLocation, uint dwIndex, ref int dwParams, StringBuilder lpszAddress, int addressBufLen, ref int dwAddressType, ref int dwNumPlan, StringBuilder lpszText, int textBufLen);
 
         [DllImport("cellcore", EntryPoint = "SimDeletePhonebookEntry")]
-        public static extern IntPtr SimDeletePhonebookEntry(IntPtr hSim, uint dvLocation, uint dvIndex);
+        public static extern IntPtr SimDeletePhonebookEntry(IntPtr hSim, uint dwLocation, uint dwIndex);
 
         /// <summary>
         /// Reads the native last-error code straight from CoreDll.
