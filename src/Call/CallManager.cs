@@ -38,7 +38,6 @@ namespace Imps.Client.Mobile.Api.Call
             phoneNo = phoneNo + '\0';
             // Fill our structure
             PhoneMakeCallInfo pmci = new PhoneMakeCallInfo();
-            IntPtr nResult = IntPtr.Zero;
             // cbSize must hold the marshalled size of the struct before the call.
             pmci.cbSize = (IntPtr)Marshal.SizeOf(pmci);
 
@@ -54,9 +53,9 @@ namespace Imps.Client.Mobile.Api.Call
                 else
                     pmci.dwFlags = (IntPtr)PMCF_DEFAULT;
 
-                // The returned value is kept but never checked, so a failed dial is not reported
-                // to the caller.
-                nResult = CallApi.PhoneMakeCall(ref pmci);
+                // The returned value is not checked, so a failed dial is not reported to the
+                // caller.
+                CallApi.PhoneMakeCall(ref pmci);
             }
         }
     }
