@@ -20,7 +20,7 @@ namespace velralix
         public static readonly bool IsPPC = _IsPocketPC();
         public static readonly bool IsSP = !IsPPC;
 
-        public static readonly bool IsCHS = Win32Api.GetUserDefaultLCID() == (2052);
+        public static readonly bool IsCHS = Win32Api.GetUserDefaultLCID() == 2052;
 
         public const int Emotion_Count = 52;
 
@@ -70,7 +70,7 @@ namespace velralix
             string strPlatform = Encoding.Unicode.GetString(b, 0, b.Length);
             // Unlike the platform check, this comparison is case-sensitive.
             strPlatform = strPlatform.Substring(0, strPlatform.IndexOf("\0"));
-            return strPlatform == ("Microsoft DeviceEmulator");
+            return strPlatform == "Microsoft DeviceEmulator";
         }
 
         private static Size _GetDpi()
@@ -87,7 +87,7 @@ namespace velralix
         public static int Scale(int n)
         {
             // Doubling only, on the assumption that VGA screens run at twice the base density.
-            return (IsVGA) ? n * 2 : n;
+            return IsVGA ? n * 2 : n;
         }
         public static int ScaleX(int n)
         {
