@@ -221,18 +221,18 @@ namespace Imps.Client.Mobile.Api.Today
 
 		public class MyMessageWindow: Microsoft.WindowsCE.Forms.MessageWindow
 		{
-			private HortTestForm m_form1;
+			private HortTestForm m_form;
 			
 			public MyMessageWindow(HortTestForm form)
 			{
-				m_form1 = form;
+				m_form = form;
 			}
 
 			protected override void WndProc(ref Microsoft.WindowsCE.Forms.Message m)
 			{
 				// The form handles plug-in messages first; only unhandled ones go to the default
 				// window procedure.
-				if ( m_form1.WndProc(ref m) )
+				if ( m_form.WndProc(ref m) )
 					return;
 
 				base.WndProc (ref m);
