@@ -22,8 +22,7 @@ using Xunit;
 namespace Imps.Client.Mobile.Api.Tests
 {
 	/// <summary>
-	/// The declarations that only reach the device (L7-L10, L12-L18, L20): what one call does,
-	/// another reads back.
+	/// The declarations that only reach the device: what one call does, another reads back.
 	/// </summary>
 	public class DeviceTests : IDisposable
 	{
@@ -286,9 +285,9 @@ namespace Imps.Client.Mobile.Api.Tests
 		[Fact]
 		public void MessagesGoToDeviceWindows()
 		{
-			Assert.Equal(1, Win32Api.PostMessage(m_window.Hwnd, 0x0400, 7, 9));
+			Assert.Equal(1, Win32Api.PostMessage(m_window.Hwnd, TodayApi.WM_USER, 7, 9));
 			Assert.Equal((IntPtr)7, m_window.Messages[0].WParam);
-			Assert.Equal(0, Win32Api.PostMessage((IntPtr)1, 0x0400, 0, 0));
+			Assert.Equal(0, Win32Api.PostMessage((IntPtr)1, TodayApi.WM_USER, 0, 0));
 			Assert.Equal(1400, Win32Api.GetLastError());
 			Assert.Equal(0, Win32Api.ShowWindow(m_window.Hwnd, 5));
 			Assert.Equal(1, Win32Api.ShowWindow(m_window.Hwnd, 0));

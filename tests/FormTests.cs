@@ -11,7 +11,7 @@ using Xunit;
 namespace Imps.Client.Mobile.Api.Tests
 {
 	/// <summary>
-	/// HortTestForm (P1-P7), through its menu and its message window.
+	/// HortTestForm, through its menu and its message window.
 	/// </summary>
 	public class FormTests : IDisposable
 	{

@@ -14,7 +14,7 @@ using Xunit;
 namespace Imps.Client.Mobile.Api.Tests
 {
 	/// <summary>
-	/// The library's own logic on the device stand-in (L1-L6, L11, L19).
+	/// The library's own logic on the device stand-in.
 	/// </summary>
 	public class LibraryTests
 	{
